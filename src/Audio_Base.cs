@@ -112,7 +112,7 @@ public class Audio_Base : MonoBehaviour
         m_AudioSource.Play();
     }
     // 사운드 재생
-    public void Play_Effect(string _strName, float _fVolume, float _fTime = 0)
+    public void Play_Effect(string _strName, float _fVolume = 1, float _fTime = 0)
     {
         if (false == Data_Base.m_Inst.m_Info_1_0.bSound)
         {
