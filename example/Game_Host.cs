@@ -41,12 +41,13 @@ public sealed class Game_Host
 
     // Walking: a step sound at each half unit forward.
     private float m_fLastZ;
-    private float m_fLastAlpha = 1;
     private float m_fWalked;
     private int m_iStepSound;
     // Typed dialogue: the text and the time it last changed.
     private readonly string[] m_strTyped = new string[2];
     private readonly float[] m_fTypedTime = new float[2];
+    // The black screen's last alpha
+    private float m_fLastAlpha = 1;
 
     public Game_Host(TextReader _input)                     { m_Input = _input; }
 
@@ -125,8 +126,8 @@ public sealed class Game_Host
         m_dicShown["tutorial0"] = m_dicShown["tutorial1"] = false.ToString();
     }
 
-    // Runs frames for _fSeconds of real time and shows what changed; false once a scene loaded.
-    public bool Frames(float _fSeconds)
+    // Runs frames for _fSeconds of real time, or until a scene loads, and shows what changed.
+    public void Frames(float _fSeconds)
     {
         for (float fDone = 0; fDone < _fSeconds && !m_bLoaded; fDone += FRAME)
         {
@@ -135,7 +136,7 @@ public sealed class Game_Host
             {
                 m_bLoaded = true;
                 Console.WriteLine("scene " + SceneManager.GetActiveScene().buildIndex + " loads");
-                return false;
+                return;
             }
             if (null != m_Scene)
             {
@@ -147,7 +148,6 @@ public sealed class Game_Host
                 Show_Story();
             }
         }
-        return !m_bLoaded;
     }
 
     private void Show(string _strKey, string _strValue, string _strLine)

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's player loop, for the host program (not a Unity API): it runs the
 // frames that Unity would run: Start before a script's first Update, Update of enabled scripts on
 // active objects, coroutines resumed when their wait is over, then destroys and the scene load at
-// the end of the frame.
+// the end of the frame. The host calls Step for each frame.
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
@@ -148,19 +148,6 @@ namespace UnityEngine
                 Remove(_obj.transform.GetChild(0).gameObject);
             }
             _obj.transform.parent = null;
-        }
-
-        // Runs frames of _fFrame seconds for _fSeconds of real time; true when a scene was loaded.
-        public static bool Advance(float _fSeconds, float _fFrame = 1.0f / 30)
-        {
-            for (float fDone = 0; fDone < _fSeconds; fDone += _fFrame)
-            {
-                if (Step(_fFrame))
-                {
-                    return true;
-                }
-            }
-            return false;
         }
     }
 }

@@ -84,9 +84,8 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random s_Random = new System.Random();
+        private static readonly System.Random s_Random = new System.Random();
 
-        public static void InitState(int _iSeed)                    { s_Random = new System.Random(_iSeed); }
         // The maximum is excluded, as in Unity's integer Range.
         public static int Range(int _iMin, int _iMax)               { return s_Random.Next(_iMin, _iMax); }
     }
