@@ -46,8 +46,9 @@ public sealed class Game_Host
     // Typed dialogue: the text and the time it last changed.
     private readonly string[] m_strTyped = new string[2];
     private readonly float[] m_fTypedTime = new float[2];
-    // The black screen's last alpha
+    // The black screen's last alpha, and the camera's rest
     private float m_fLastAlpha = 1;
+    private Vector3 m_vCameraRest;
 
     public Game_Host(TextReader _input)                     { m_Input = _input; }
 
@@ -123,6 +124,7 @@ public sealed class Game_Host
             m_listFoes.Add(new Foe { m_obj = obj, m_Animator = obj.GetComponent<Animator>() });
         }
         m_fLastZ = m_Scene.m_csPlayer.transform.position.z;
+        m_vCameraRest = m_Scene.m_csCamera.transform.localPosition;
         m_dicShown["tutorial0"] = m_dicShown["tutorial1"] = false.ToString();
     }
 
@@ -235,8 +237,9 @@ public sealed class Game_Host
         }
 
         Transform tfCamera = m_Scene.m_csCamera.transform;
-        string strCamera = (0.001f < Math.Abs(tfCamera.localPosition.x) + Math.Abs(tfCamera.localPosition.y - 1.6f) ? " shakes" : "")
-            + (-1.2f + 0.001f < tfCamera.localPosition.z ? " zooms" : "")
+        Vector3 vMoved = tfCamera.localPosition - m_vCameraRest;
+        string strCamera = (0.001f < Math.Abs(vMoved.x) + Math.Abs(vMoved.y) ? " shakes" : "")
+            + (0.001f < vMoved.z ? " zooms" : "")
             + (tfCamera.rotation != Quaternion.identity ? " turns" : "");
         Show("camera", strCamera, "camera:" + ("" == strCamera ? " at rest" : strCamera));
     }
