@@ -22,7 +22,7 @@ public sealed class Game_Host
 
     public const float FRAME = 1.0f / 30;
     // A run that has not ended after this much real time stops.
-    public float m_fRunLimit = 1200;
+    private const float RUN_LIMIT = 1200;
 
     private readonly TextReader m_Input;
     private bool m_bInputEnded;
@@ -31,8 +31,8 @@ public sealed class Game_Host
     private readonly List<Foe> m_listFoes = new List<Foe>();
 
     public Game_Scene m_Scene;
-    public Story_Ctrl m_csStory;
-    public bool m_bLoaded;
+    private Story_Ctrl m_csStory;
+    private bool m_bLoaded;
     // What the last prompt showed: the strike (0 high left, 1 mid left, 2 high right, 3 mid right)
     // and, for a boss, its combo.
     public int m_iLastStrike = -1;
@@ -64,11 +64,11 @@ public sealed class Game_Host
 
     private bool Running()
     {
-        if (m_fRunLimit <= m_fRunTime)
+        if (RUN_LIMIT <= m_fRunTime)
         {
             Console.WriteLine("The run stops: nothing more happens.");
         }
-        return m_fRunTime < m_fRunLimit;
+        return m_fRunTime < RUN_LIMIT;
     }
 
     public void Start_Story(int _iStoryIndex = -1)
@@ -254,16 +254,11 @@ public sealed class Game_Host
             if (0.5f <= m_fWalked)
             {
                 m_fWalked = 0;
-                Send(m_Scene.m_csPlayer.gameObject, "Step_Sound", m_iStepSound);
+                m_Scene.m_csPlayer.gameObject.SendMessage("Step_Sound", m_iStepSound);
                 m_iStepSound = 1 - m_iStepSound;
             }
         }
         m_fLastZ = fZ;
-    }
-
-    private static void Send(GameObject _obj, string _strMethod, object _value = null)
-    {
-        _obj.SendMessage(_strMethod, _value);
     }
 
     public string Read()
@@ -304,8 +299,8 @@ public sealed class Game_Host
             else if (3 <= iStep && iStep <= 5 || 10 == iStep)
             {
                 _foe.m_bDown = true;
-                Send(_foe.m_obj, "Audio_Down", 1);
-                Send(_foe.m_obj, "Inst_Blood_Floor");
+                _foe.m_obj.SendMessage("Audio_Down", 1);
+                _foe.m_obj.SendMessage("Inst_Blood_Floor");
                 return;
             }
         }
@@ -323,12 +318,12 @@ public sealed class Game_Host
 
         if ("Beaten" == _foe.m_strClip && 0.6f <= _foe.m_fClipTime)
         {
-            Send(_foe.m_obj, "Set_Idle");
+            _foe.m_obj.SendMessage("Set_Idle");
         }
         else if (_foe.m_strClip.EndsWith("Idle") && 1.0f <= _foe.m_fClipTime)
         {
             Play(_foe, "Idle");
-            Send(_foe.m_obj, "Set_Attack");
+            _foe.m_obj.SendMessage("Set_Attack");
         }
 
         // An attack started by Set_Attack, or chained by End_Attack
@@ -365,7 +360,7 @@ public sealed class Game_Host
         {
             Press(_foe, _strClip);
         }
-        if (m_fRunLimit <= m_fRunTime)
+        if (RUN_LIMIT <= m_fRunTime)
         {
             return;
         }
@@ -373,17 +368,17 @@ public sealed class Game_Host
         tfTimer.localPosition = Vector3.zero;
         Frames(0.1f);
         aniPlayer.State = null;
-        Send(_foe.m_obj, "Set_timeScale", 1.0f);
+        _foe.m_obj.SendMessage("Set_timeScale", 1.0f);
         bool bBlock = null != aniPlayer.State && aniPlayer.State.StartsWith("Block");
-        Send(_foe.m_obj, "Active_Block_Effect");
+        _foe.m_obj.SendMessage("Active_Block_Effect");
         Frames(0.1f);
-        Send(_foe.m_obj, "Hit_Target");
+        _foe.m_obj.SendMessage("Hit_Target");
         Frames(0.1f);
         if (bBlock)
         {
             Counter(_foe, objPlayer, aniPlayer);
         }
-        Send(_foe.m_obj, "End_Attack");
+        _foe.m_obj.SendMessage("End_Attack");
     }
 
     // An enemy's strike: "h" presses hand h before the critical window, "h!" inside it, an empty
@@ -398,7 +393,7 @@ public sealed class Game_Host
             if (null == strLine && 0 == Time.timeScale)
             {
                 Console.WriteLine("The game waits for a press; input has ended.");
-                m_fRunTime = m_fRunLimit;
+                m_fRunTime = RUN_LIMIT;
                 break;
             }
             if (null == strLine || Menu(strLine))
@@ -417,7 +412,7 @@ public sealed class Game_Host
             if (strLine.EndsWith("!") && !bCritical)
             {
                 bCritical = true;
-                Send(_foe.m_obj, "Active_Critical_Chance");
+                _foe.m_obj.SendMessage("Active_Critical_Chance");
             }
             m_Scene.m_csPlayer.Set_iSelIndex(iHand);
             if (0 < Time.timeScale)
@@ -427,7 +422,7 @@ public sealed class Game_Host
         }
         if (!bCritical)
         {
-            Send(_foe.m_obj, "Active_Critical_Chance");
+            _foe.m_obj.SendMessage("Active_Critical_Chance");
         }
     }
 
@@ -462,12 +457,12 @@ public sealed class Game_Host
     // another swing.
     private void Counter(Foe _foe, GameObject _objPlayer, Animator _aniPlayer)
     {
-        Send(_objPlayer, "End_Defense");
+        _objPlayer.SendMessage("End_Defense");
         int iAttack = _aniPlayer.GetInteger("iAttack");
         if (7 == iAttack)
         {
-            Send(_objPlayer, "Revision", 1);
-            Send(_foe.m_obj, "Revision");
+            _objPlayer.SendMessage("Revision", 1);
+            _foe.m_obj.SendMessage("Revision");
             Frames(0.2f);
             return;
         }
@@ -475,18 +470,18 @@ public sealed class Game_Host
         {
             if (5 <= iAttack)
             {
-                Send(_objPlayer, "Zoom", 1.0f);
-                Send(_objPlayer, "RotateY", 30.0f);
+                _objPlayer.SendMessage("Zoom", 1.0f);
+                _objPlayer.SendMessage("RotateY", 30.0f);
             }
             Frames(0.2f);
-            Send(_objPlayer, "Activate_Hit_Effect");
-            Send(_objPlayer, "Hit", m_Scene.m_csPlayer.Get_eState());
+            _objPlayer.SendMessage("Activate_Hit_Effect");
+            _objPlayer.SendMessage("Hit", m_Scene.m_csPlayer.Get_eState());
             Frames(0.2f);
             if (5 <= iAttack)
             {
-                Send(_objPlayer, "Init_Rotation");
+                _objPlayer.SendMessage("Init_Rotation");
             }
-            Send(_objPlayer, "End_Attack");
+            _objPlayer.SendMessage("End_Attack");
             iAttack = _aniPlayer.GetInteger("iAttack");
         }
     }

@@ -117,7 +117,7 @@ namespace UnityEngine
                 }
             }
 
-            foreach (GameObject obj in s_listDestroy.ToArray())
+            foreach (GameObject obj in s_listDestroy)
             {
                 Remove(obj);
             }
