@@ -276,8 +276,8 @@ public class Story_Ctrl : MonoBehaviour
         yield return new WaitForSeconds( 1.0f );
 
         m_iImageDir[ 0 ] = 1;
-        Audio_Base.m_Inst.Fade_Audio( true, 0.25f );
 	    Audio_Base.m_Inst.Play_BGM("Story", 1.0f );
+        Audio_Base.m_Inst.Fade_Audio( true, 0.25f );
 
 	    yield return new WaitForSeconds( 1.5f );
 

@@ -27,7 +27,13 @@ public class JobTests
     public void Story_shows_the_first_cutscene_then_loads_scene_3()
     {
         using Play play = new Play();
-        play.m_Host.Run_Story();
+        // The music starts after a second and fades in at 0.25 a second.
+        play.m_Host.Start_Story();
+        play.m_Host.Frames(2);
+        Assert.True(Audio_Base.m_Inst.m_AudioSource.volume < 0.5f);
+        play.m_Host.Frames(5);
+        Assert.Equal(1, Audio_Base.m_Inst.m_AudioSource.volume);
+        play.m_Host.Frames(600);
         Assert.Contains("panel 0: Story_0_0", play.Output);
         Assert.Contains("panel 1: Story_0_3", play.Output);
         Assert.Contains("the wanted poster shows", play.Output);
