@@ -382,7 +382,8 @@ public sealed class Game_Host
     }
 
     // An enemy's strike: "h" presses hand h before the critical window, "h!" inside it, an empty
-    // line presses nothing. While the tutorial stops time, a press that it ignores asks again.
+    // line presses nothing; a line naming no hand shown asks again. While the tutorial stops time,
+    // a press that it ignores asks again.
     private void Press(Foe _foe, string _strClip)
     {
         Console.WriteLine(m_strPrompt = _foe.m_obj.name + " attacks: " + _strClip + " (strike " + m_iLastStrike + "). Hand 0-3, '!' for critical, empty for none:");
@@ -401,13 +402,19 @@ public sealed class Game_Host
                 break;
             }
             strLine = strLine.Trim();
-            if (0 == strLine.Length || !int.TryParse(strLine.TrimEnd('!'), out int iHand))
+            if (0 == strLine.Length)
             {
                 if (0 == Time.timeScale)
                 {
                     continue;
                 }
                 break;
+            }
+            // Only a hand on screen can be pressed.
+            if (!int.TryParse(strLine.TrimEnd('!'), out int iHand) || iHand < 0 || 3 < iHand || !m_Scene.m_csPlayer.m_imgHands[iHand].gameObject.activeSelf)
+            {
+                Console.WriteLine("No such hand on screen; hands shown:" + m_dicShown["hands"]);
+                continue;
             }
             if (strLine.EndsWith("!") && !bCritical)
             {

@@ -145,7 +145,11 @@ public static class Scenes
                 {
                     throw new ArgumentException(strPart[0] + " has no public m_iHP");
                 }
-                fieldHP.SetValue(csFoe, int.Parse(strPart[1]));
+                if (!int.TryParse(strPart[1], out int iHP) || iHP < 1 || 10 < iHP)
+                {
+                    throw new ArgumentException(_strLineup[i] + ": the HP is 1 to 10");
+                }
+                fieldHP.SetValue(csFoe, iHP);
             }
             scene.m_listLineup.Add(objFoe);
         }

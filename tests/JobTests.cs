@@ -115,14 +115,16 @@ public class JobTests
         using Play play = new Play(p =>
         {
             ++iCall;
-            if (2 == iCall)
+            if (3 == iCall)
             {
                 fScaleAfterWrong = Time.timeScale;
             }
-            return 1 == iCall ? p.Miss() : 2 == iCall ? p.Block() : null;
+            // Hand 0 is not on screen below stage 3.
+            return 1 == iCall ? "0" : 2 == iCall ? p.Miss() : 3 == iCall ? p.Block() : null;
         });
         play.m_Host.Run_Stage(new[] { "Enemy_1" });
         Assert.Equal(0, fScaleAfterWrong);
+        Assert.Contains("No such hand on screen; hands shown: 1 3", play.Output);
         Assert.Contains("tutorial: block with the hand on the other side (time stops)", play.Output);
         Assert.Contains("tutorial: closed", play.Output);
         Assert.Equal(1, play.Saved().iGold);
