@@ -105,10 +105,9 @@ public class Audio_Base : MonoBehaviour
         {
             return ;
         }
-        // An unknown name throws KeyNotFoundException; _fVolume is not applied, and volume is
-        // always set to 1.
+        // An unknown name throws KeyNotFoundException.
         m_AudioSource.clip = m_dicBGM[_strName];
-        m_AudioSource.volume = 1;
+        m_AudioSource.volume = _fVolume;
         m_AudioSource.Play();
     }
     // 사운드 재생

@@ -292,8 +292,8 @@ public class Boss_2_Ctrl : MonoBehaviour
 
         if (m_iHP <= 0) // 보스 처치
         {
-            // A last combo shorter than 2 moves plays the death motion; otherwise the beaten
-            // motion plays even though HP is zero.
+            // The player's finishing swings count the last hit down from the combo length; the
+            // beaten motion plays until it is below 2, at the mid kick, which plays the death.
             if (m_csPlayer.Get_iLastHit() < 2)   // Die
             {
                 Start_Die_Motion();

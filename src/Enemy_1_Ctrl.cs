@@ -146,10 +146,14 @@ public class Enemy_1_Ctrl : MonoBehaviour
             if (m_fRevision < 0.0f)
             {
                 m_fRevision = 0.0f;
+
+                m_Transform.position = new Vector3(m_Transform.position.x,
+                    m_Transform.position.y, m_tfTarget.position.z + 0.7f);
             }
-            // Unlike the other fighters, this one keeps drifting on the frame revision reaches
-            // zero and is not snapped back to the player.
-            m_Transform.position += Vector3.forward * Time.deltaTime * 0.5f;
+            else
+            {
+                m_Transform.position += Vector3.forward * Time.deltaTime * 0.5f;
+            }
         }
     }
 

@@ -130,10 +130,15 @@ public class Enemy_4_Ctrl : MonoBehaviour
 		if( 0.0f < m_fRevision )
 		{
 			m_fRevision -= Time.deltaTime * 0.5f;
-			// Unlike Enemy_3_Ctrl, there is no snap to a fixed distance; drift continues at 0.5
-			// per second until the budget reaches zero.
-			if( m_fRevision < 0.0f ){ m_fRevision = 0.0f; }
-			m_Transform.position += Vector3.forward * Time.deltaTime * 0.5f;
+			// Push-back drains at 0.5 units per second; when it runs out the enemy snaps to 0.7 in
+			// front of the player.
+			if( m_fRevision < 0.0f )
+			{
+				m_fRevision = 0.0f;
+				m_Transform.position = new Vector3( m_Transform.position.x, m_Transform.position.y, (m_tfTarget.position.z + 0.7f) );
+			}
+			else
+			{ m_Transform.position += Vector3.forward * Time.deltaTime * 0.5f; }
 		}
 	}
 

@@ -133,9 +133,15 @@ public class Enemy_5_Ctrl : MonoBehaviour
 		if( 0.0f < m_fRevision )
 		{
 			m_fRevision -= Time.deltaTime * 0.5f;
-			// Drift continues until the budget reaches zero, with no snap to a fixed distance.
-			if( m_fRevision < 0.0f ){ m_fRevision = 0.0f; }
-			m_Transform.position += Vector3.forward * Time.deltaTime * 0.5f;
+			// Drift continues until the budget reaches zero, then the enemy snaps to 0.7 in front of
+			// the player.
+			if( m_fRevision < 0.0f )
+			{
+				m_fRevision = 0.0f;
+				m_Transform.position = new Vector3( m_Transform.position.x, m_Transform.position.y, (m_tfTarget.position.z + 0.7f) );
+			}
+			else
+			{ m_Transform.position += Vector3.forward * Time.deltaTime * 0.5f; }
 		}
 	}
 

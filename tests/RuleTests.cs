@@ -95,7 +95,8 @@ public class RuleTests
         Assert.DoesNotContain("ad: ", play.Output);
     }
 
-    // B blocks, M misses, C blocks critically; the kill comes on attack _iKillAt.
+    // B blocks, M misses, C blocks critically; the kill comes on attack _iKillAt. A push ends with the
+    // enemy back at 0.7 in front of the player.
     [Theory]
     [InlineData("Enemy_3", "BB", 2)]
     [InlineData("Enemy_3", "BMBB", 4)]
@@ -105,11 +106,16 @@ public class RuleTests
     public void Virtual_hp_holds_the_player_until_enough_blocks_or_one_critical(string _strFoe, string _strPresses, int _iKillAt)
     {
         int iAttack = 0;
+        float fGap = 0;
         using Play play = new Play(p =>
         {
             if (!p.Prompt("attacks"))
             {
                 return null;
+            }
+            if (0 < iAttack)
+            {
+                fGap = System.Math.Max(fGap, p.m_Host.m_Scene.m_listLineup[0].transform.position.z - p.Player.transform.position.z);
             }
             char cPress = _strPresses[iAttack++];
             return 'M' == cPress ? p.Miss() : p.Block() + ('C' == cPress ? "!" : "");
@@ -117,6 +123,7 @@ public class RuleTests
         play.m_Host.Run_Stage(new[] { _strFoe });
         Assert.Equal(_iKillAt, iAttack);
         Assert.Equal(1, play.Info.iGold);
+        Assert.True(fGap < 0.71f);
     }
 
     [Theory]
