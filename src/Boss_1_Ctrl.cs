@@ -275,9 +275,7 @@ public class Boss_1_Ctrl : MonoBehaviour
 
     void Inst_Blood( Vector3 _vPos, float _fAngle )
     {
-	    Quaternion Rotation = Quaternion.identity;
-
-        Rotation = Quaternion.Euler( new Vector3( 0.0f, _fAngle, 0.0f ) );
+	    Quaternion Rotation = Quaternion.Euler( new Vector3( 0.0f, _fAngle, 0.0f ) );
 
 	    Instantiate( m_objBlood, _vPos, Rotation );
 

@@ -260,8 +260,7 @@ public class Boss_2_Ctrl : MonoBehaviour
 
     void Inst_Blood(Vector3 _vPos, float _fAngle)
     {
-        Quaternion rot = Quaternion.identity;
-        rot = Quaternion.Euler(new Vector3(0, _fAngle, 0));
+        Quaternion rot = Quaternion.Euler(new Vector3(0, _fAngle, 0));
         Instantiate(m_objBlood, _vPos, rot);
 
         Audio_Base.m_Inst.Play_Effect("Blood", 1f);

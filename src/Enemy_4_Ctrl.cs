@@ -144,8 +144,7 @@ public class Enemy_4_Ctrl : MonoBehaviour
 
 	private void Inst_Blood( Vector3 _vPos, float _fAngle )
 	{
-		Quaternion qRotation = Quaternion.identity;
-		qRotation = Quaternion.Euler( new Vector3( 0.0f, _fAngle, 0.0f ) );
+		Quaternion qRotation = Quaternion.Euler( new Vector3( 0.0f, _fAngle, 0.0f ) );
 		Instantiate( m_objBlood, _vPos, qRotation );
 
 		Audio_Base.m_Inst.Play_Effect( "Blood", 1.0f, 0.0f );

@@ -462,8 +462,7 @@ public class Player_Ctrl : MonoBehaviour
                 break;
         }
 
-        Quaternion qRotation = Quaternion.identity;
-        qRotation = Quaternion.Euler(new Vector3(0, fAngleY, 0));
+        Quaternion qRotation = Quaternion.Euler(new Vector3(0, fAngleY, 0));
         Instantiate(m_objBlood, vPos, qRotation);
         // 일단 쳐맞았을 때 사운드, 이펙트 -> 혈흔이 퍼지는 사운드, 이팩트로
         Audio_Base.m_Inst.Play_Effect("Blood", 1.0f);
