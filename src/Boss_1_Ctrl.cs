@@ -63,7 +63,7 @@ public class Boss_1_Ctrl : MonoBehaviour
 
         m_imgTimer = m_csCommand.transform.GetChild( 1 ).GetComponent<Image>();
 
-        m_tfTimer = m_Transform.GetChild( 0 ).transform;
+        m_tfTimer = m_Transform.GetChild( 0 );
     }
 
     /// <summary>

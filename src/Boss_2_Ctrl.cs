@@ -58,7 +58,7 @@ public class Boss_2_Ctrl : MonoBehaviour
         m_iComboBox = new int[m_iConComboIdx];
         m_imgTimer = m_csCommand.transform.GetChild(1).GetComponent<Image>();
 
-        m_tfTimer = m_Transform.GetChild(0).transform;
+        m_tfTimer = m_Transform.GetChild(0);
     }
 
     // Update is called once per frame

@@ -872,9 +872,9 @@ public class Player_Ctrl : MonoBehaviour
         // More than 5 hearts moves the life box to y = 0 to make room for a second row.
         if(5 < m_Database.m_Info_1_0.iMaxHP)
         {
-            Vector3 vPos = m_tfLifeBox.transform.position;
+            Vector3 vPos = m_tfLifeBox.position;
             vPos.y = 0;
-            m_tfLifeBox.transform.position = vPos;
+            m_tfLifeBox.position = vPos;
         }
         // The box holds 10 icons; only the first iMaxHP are shown, and those at or above iCurHP
         // use the dead sprite.
