@@ -41,19 +41,19 @@ public class Audio_Base : MonoBehaviour
 
         // Dictionary에 사운드 불러오기
         // 여러 .wav가 들어있으므로 여러 파일 불러오기
-        AudioClip[] BGM = Resources.LoadAll<AudioClip>("Audio/Effect/");
-        for (int i = 0; i < BGM.Length; ++i)
+        AudioClip[] Clips = Resources.LoadAll<AudioClip>("Audio/Effect/");
+        for (int i = 0; i < Clips.Length; ++i)
         {
             // Clip names are the dictionary keys; two clips with the same name make Add throw.
-            m_dicEffect.Add(BGM[i].name, BGM[i]);
+            m_dicEffect.Add(Clips[i].name, Clips[i]);
         }
 
         // Dictionary에 사운드 불러오기
         // 여러 .wav가 들어있으므로 여러 파일 불러오기
-        BGM = Resources.LoadAll<AudioClip>("Audio/BGM/");
-        for (int i = 0; i < BGM.Length; ++i)
+        Clips = Resources.LoadAll<AudioClip>("Audio/BGM/");
+        for (int i = 0; i < Clips.Length; ++i)
         {
-            m_dicBGM.Add(BGM[i].name, BGM[i]);
+            m_dicBGM.Add(Clips[i].name, Clips[i]);
         }
     }
 
