@@ -153,9 +153,9 @@ public class Enemy_4_Ctrl : MonoBehaviour
 	public void Inst_Blood_Floor()
 	{
 		m_csPlayer.Set_vMoveDir( Vector3.forward );
-		Vector3 vTemp = m_Transform.position;
-		vTemp.y = 0.05f;
-		Instantiate( m_objBloodFloor, vTemp, Quaternion.identity );
+		Vector3 vPos = m_Transform.position;
+		vPos.y = 0.05f;
+		Instantiate( m_objBloodFloor, vPos, Quaternion.identity );
 		StartCoroutine( DestroyStep() );
 	}
 
