@@ -1,4 +1,4 @@
-// One test for each job of shared/DESIGN.md, run through the example's host as a player would.
+// One test for each thing the game does, run through the example's host as a player would.
 using System.IO;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// The rules, branches and error paths that the jobs rest on, related cases grouped.
+// The rules, branches and error paths that the game's parts rest on, related cases grouped.
 using System.IO;
 using UnityEngine;
 using Xunit;
